@@ -15,6 +15,11 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Extensibility
         {
         }
 
+        public Notification(string title)
+        {
+            this.Title = title;
+        }
+
         /// <summary>
         /// Type stays null with this constructor.
         /// </summary>

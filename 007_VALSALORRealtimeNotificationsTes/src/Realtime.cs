@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using VALSALOR.RealtimeNotifications.Notifiers;
 using VALSALOR.RealtimeNotifications.Notifiers.Extensibility;
@@ -28,6 +29,40 @@ namespace VALSALOR.RealtimeNotifications.Test.Notifiers {
                                        Assert.AreEqual(messageTest, notification.Text);
                                    });
             notifier.Publish(new RealtimeNotification("ConnectTest", messageTest));
+        }
+
+        [TestMethod]
+        public void BufferUntilConnectedTest() {
+            var notifier = NotifierFactory.CreateNotifier<RealtimeNotifier>();
+            var subscription = new RealtimeNotification("BufferedSubscription", String.Empty);
+            var publication = new RealtimeNotification("BufferedPublish", "Published");
+            Assert.ThrowsExactly<RealtimeNotifierConnectionException>(() => notifier.Subscribe(subscription, n => { }));
+            Assert.ThrowsExactly<RealtimeNotifierConnectionException>(() => notifier.Publish(publication));
+
+            var published = new ManualResetEventSlim();
+            var subscribed = new ManualResetEventSlim();
+            var received = new ManualResetEventSlim();
+            var listener = NotifierFactory.CreateNotifier<RealtimeNotifier>();
+            listener.ApplicationKey = "YOUR_APPLICATION_KEY";
+            listener.AuthenticationToken = "BufferUntilConnectedTest";
+            listener.Connect(null);
+            listener.Subscribe(publication, n => published.Set());
+            listener.Subscribe(new RealtimeNotification("ortcClientSubscribed", String.Empty), n => {
+                if (n.Text.Contains(subscription.Title)) subscribed.Set();
+            });
+
+            notifier.ApplicationKey = null;
+            Assert.ThrowsExactly<ArgumentException>(() => notifier.Connect(null));
+            notifier.Subscribe(subscription, n => received.Set());
+            notifier.Publish(publication);
+            Assert.IsFalse(published.IsSet);
+
+            notifier.ApplicationKey = "YOUR_APPLICATION_KEY";
+            notifier.Connect(null);
+            Assert.IsTrue(published.Wait(5000));
+            Assert.IsTrue(subscribed.Wait(5000));
+            listener.Publish(new RealtimeNotification(subscription.Title, "After replay"));
+            Assert.IsTrue(received.Wait(5000));
         }
     }
 }

@@ -15,6 +15,12 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
             Type = NotificationType;
         }
 
+        public RealtimeNotification(string title)
+        {
+            Title = title;
+            Type = NotificationType;
+        }
+
         /// <summary>
         /// RealtimeNotifier passes the channel as title.
         /// </summary>

@@ -50,9 +50,17 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
         /// <summary>
         /// Read from appSettings on every access, so a missing key yields null.
         /// </summary>
-        public string ApplicationKey => ConfigurationManager.AppSettings["RealtimeApplicationKey"];
+        public string ApplicationKey
+        {
+            get => ConfigurationManager.AppSettings["RealtimeApplicationKey"];
+            set => ConfigurationManager.AppSettings["RealtimeApplicationKey"] = value;
+        }
 
-        public string AuthenticationToken => ConfigurationManager.AppSettings["RealtimeAuthenticationToken"];
+        public string AuthenticationToken
+        {
+            get => ConfigurationManager.AppSettings["RealtimeAuthenticationToken"];
+            set => ConfigurationManager.AppSettings["RealtimeAuthenticationToken"] = value;
+        }
 
         public string Url => ConfigurationManager.AppSettings["RealtimeUrl"];
 
