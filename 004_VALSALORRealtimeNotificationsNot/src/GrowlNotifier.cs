@@ -77,21 +77,32 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Growl
                 throw new InvalidOperationException("Notifier not connected");
             }
 
-            notificationBuffer.Enqueue(notification);
+            bool startDequeueing;
+            lock (notificationBuffer)
+            {
+                notificationBuffer.Enqueue(notification);
+                startDequeueing = !dequeueing;
+                dequeueing = true;
+            }
 
             // Only one background loop drains the queue at a time. Later calls just enqueue and
             // return.
-            if (!dequeueing)
+            if (startDequeueing)
             {
-                dequeueing = true;
-
                 Action dequeueFromBuffer = delegate()
                 {
-                    while(notificationBuffer.Count > 0)
+                    while(true)
                     {
                         Notification bufferedNotification;
                         lock (notificationBuffer)
                         {
+                            // The flag is cleared under the lock, so a Publish either joins this
+                            // loop or starts a new one.
+                            if (notificationBuffer.Count == 0)
+                            {
+                                dequeueing = false;
+                                break;
+                            }
                             bufferedNotification = notificationBuffer.Dequeue();
                         }
                         // Each notification gets a new GUID as its id.
@@ -104,7 +115,6 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Growl
                         // drain. A Publish call in that time joins the running loop.
                         System.Threading.Thread.Sleep(publishThrotellingTime*1000);
                     }
-                    dequeueing = false;
                 };
                 var task = new System.Threading.Tasks.Task(dequeueFromBuffer);
                 task.Start();

@@ -18,17 +18,21 @@ namespace VALSALOR.RealtimeNotifications.Test.Notifiers {
 
             notifier.Connect(null);
             var messageTest = "MessageTest";
+            string receivedText = null;
+            var received = new ManualResetEventSlim();
             // Subscribe before Publish, so the handler is already registered when the message on
             // the same "ConnectTest" channel comes back.
             notifier.Subscribe((Notification)new RealtimeNotification("ConnectTest", String.Empty),
                                delegate(Notification notification)
                                    {
-                                       // This assertion runs inside the callback, so it compares
-                                       // the text delivered back through the channel with the text
-                                       // that was published.
-                                       Assert.AreEqual(messageTest, notification.Text);
+                                       // The callback may run on another thread, so it only keeps
+                                       // the text; the test thread waits for it and compares.
+                                       receivedText = notification.Text;
+                                       received.Set();
                                    });
             notifier.Publish(new RealtimeNotification("ConnectTest", messageTest));
+            Assert.IsTrue(received.Wait(5000));
+            Assert.AreEqual(messageTest, receivedText);
         }
 
         [TestMethod]

@@ -26,6 +26,7 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
         private Dictionary<string, OnMessageDelegate> subscriptionsBuffer;
         private List<Notification> notificationBuffer;
         private string pluginsDirectory;
+        private OnConnectDelegate connectCallback;
 
         #region Constructor
 
@@ -65,8 +66,8 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
         public string Url => ConfigurationManager.AppSettings["RealtimeUrl"];
 
         /// <summary>
-        /// Later calls reuse the first client and reconnect with the current settings. The callback
-        /// receives null.
+        /// Later calls reuse the first client and reconnect with the current settings. Only the latest
+        /// call's callback fires; it receives null.
         /// </summary>
         public void Connect(OnConnectDelegate callback)
         {
@@ -83,26 +84,27 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
                     // Throw exception upstream
                     throw error;
                 };
+
+                // Replay starts before the callback, but runs on tasks, so it may still be in progress
+                // when the callback fires.
+                this.client.OnConnected += (sender) =>
+                {
+                    this.EmptySubscriptionsBuffer();
+                    this.EmptyNotificationsBuffer();
+
+                    this.connectCallback?.Invoke(null);
+                };
+
+                // Replays anything buffered while the link was down; the connect callback is not
+                // called again.
+                this.client.OnReconnected += (sender) =>
+                {
+                    this.EmptySubscriptionsBuffer();
+                    this.EmptyNotificationsBuffer();
+                };
             }
 
-            // Replay starts before the callback, but runs on tasks, so it may still be in progress
-            // when the callback fires.
-            this.client.OnConnected += (sender) =>
-            {
-                this.EmptySubscriptionsBuffer();
-                this.EmptyNotificationsBuffer();
-
-                callback?.Invoke(null);
-            };
-
-            // Replays anything buffered while the link was down; the connect callback is not
-            // called again.
-            this.client.OnReconnected += (sender) =>
-            {
-                this.EmptySubscriptionsBuffer();
-                this.EmptyNotificationsBuffer();
-            };
-
+            this.connectCallback = callback;
             this.client.ClusterUrl = this.Url;
             this.client.Connect(this.ApplicationKey, this.AuthenticationToken);
         }
@@ -115,24 +117,27 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
             }
 
             // Incoming channel becomes the notification title and message its text.
-            if (!this.client.IsConnected)
+            lock (subscriptionsBuffer)
             {
-                // Empty buffer when connection is stablished
-                this.subscriptionsBuffer.Add(notification.Title, 
-                    (sender, channel, message) =>
-                    {
-                        var realtimeNotification = new RealtimeNotification(channel, message);
-                        onNotification(realtimeNotification);
-                    });
-            }
-            else
-            {
-                this.client.Subscribe(notification.Title, true,
-                    (sender, channel, message) =>
-                    {
-                        var realtimeNotification = new RealtimeNotification(channel, message);
-                        onNotification(realtimeNotification);
-                    });
+                if (!this.client.IsConnected)
+                {
+                    // Empty buffer when connection is stablished
+                    this.subscriptionsBuffer.Add(notification.Title, 
+                        (sender, channel, message) =>
+                        {
+                            var realtimeNotification = new RealtimeNotification(channel, message);
+                            onNotification(realtimeNotification);
+                        });
+                }
+                else
+                {
+                    this.client.Subscribe(notification.Title, true,
+                        (sender, channel, message) =>
+                        {
+                            var realtimeNotification = new RealtimeNotification(channel, message);
+                            onNotification(realtimeNotification);
+                        });
+                }
             }
         }
 
@@ -144,14 +149,17 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
             }
 
             // Held in call order and replayed in that order.
-            if (!this.client.IsConnected)
+            lock (notificationBuffer)
             {
-                // Empty buffer when connection is stablished
-                this.notificationBuffer.Add(notification);
-            }
-            else
-            {
-                this.client.Send(notification.Title, notification.Text);
+                if (!this.client.IsConnected)
+                {
+                    // Empty buffer when connection is stablished
+                    this.notificationBuffer.Add(notification);
+                }
+                else
+                {
+                    this.client.Send(notification.Title, notification.Text);
+                }
             }
         }
 
