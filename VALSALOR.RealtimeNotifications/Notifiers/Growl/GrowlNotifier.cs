@@ -2,22 +2,22 @@ using System;
 using System.Collections.Generic;
 using VALSALOR.RealtimeNotifications.Notifiers.Extensibility;
 
-using Gntf = Growl.Connector.NotificationType;
-using Gc = Growl.Connector.GrowlConnector;
-using Gn = Growl.Connector.Notification;
-using Ga = Growl.Connector.Application;
+using GrowlNotificationType = Growl.Connector.NotificationType;
+using GrowlConnector = Growl.Connector.GrowlConnector;
+using GrowlNotification = Growl.Connector.Notification;
+using GrowlApplication = Growl.Connector.Application;
 
 namespace VALSALOR.RealtimeNotifications.Notifiers.Growl
 {
     public class GrowlNotifier : IPublisherNotifier
     {
-        int publishThrotellingTime = 2; // seconds
+        int publishThrottlingTime = 2; // seconds
         Queue<Notification> notificationBuffer;
         bool dequeueing;
         DateTime lastPublish;
 
-        Gc connector;
-        Ga application;
+        GrowlConnector connector;
+        GrowlApplication application;
         bool isConnected;
         List<Notification> notifications;
 
@@ -106,14 +106,14 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Growl
                             bufferedNotification = notificationBuffer.Dequeue();
                         }
                         // Each notification gets a new GUID as its id.
-                        var growlNotification = new Gn(application.Name, bufferedNotification.Type, Guid.NewGuid().ToString(),
-                                                       bufferedNotification.Title, bufferedNotification.Text);
+                        var growlNotification = new GrowlNotification(application.Name, bufferedNotification.Type, Guid.NewGuid().ToString(),
+                                                                      bufferedNotification.Title, bufferedNotification.Text);
                         connector.Notify(growlNotification);
 
                         // Sleeping after every send, the last one included, keeps notifications
                         // two seconds apart, so three queued items take about six seconds to
                         // drain. A Publish call in that time joins the running loop.
-                        System.Threading.Thread.Sleep(publishThrotellingTime*1000);
+                        System.Threading.Thread.Sleep(publishThrottlingTime*1000);
                     }
                 };
                 var task = new System.Threading.Tasks.Task(dequeueFromBuffer);
@@ -127,26 +127,26 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Growl
             // is remote, using the password and Port.
             if (string.IsNullOrEmpty(Password) && string.IsNullOrEmpty(Host))
             {
-                connector = new Gc();
+                connector = new GrowlConnector();
             }
             else if (string.IsNullOrEmpty(Host))
             {
-                connector = new Gc(Password);
+                connector = new GrowlConnector(Password);
             }
             else
             {
-                connector = new Gc(Password, Host, Port);
+                connector = new GrowlConnector(Password, Host, Port);
             }
 
-            application = new Ga(ApplicationName);
+            application = new GrowlApplication(ApplicationName);
 
             // Types are registered once, here in Connect, so Notifications must be filled before
             // connecting. A published Type should match one of them.
-            var notificationTypes = new Gntf[Notifications.Count];
+            var notificationTypes = new GrowlNotificationType[Notifications.Count];
             var i = 0;
             foreach (var notification in Notifications)
             {
-                notificationTypes[i] = new Gntf(notification.Type, notification.Title);
+                notificationTypes[i] = new GrowlNotificationType(notification.Type, notification.Title);
                 i++;
             }
             connector.Register(application, notificationTypes);
