@@ -110,9 +110,9 @@ namespace VALSALOR.RealtimeNotifications.Test.Console
                     MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(notification.Text));
                     // The announcement text is expected to be UTF-8 JSON with "cm" and "ch" keys;
                     // malformed text throws inside the callback.
-                    SubscribedAnnouncement sa = (SubscribedAnnouncement)serializer.ReadObject(stream);
+                    SubscribedAnnouncement announcement = (SubscribedAnnouncement)serializer.ReadObject(stream);
 
-                    growlNotifier.Publish(new RealtimeNotification("Channel Subscribed", String.Format("{0} - {1}", sa.Channel, sa.ConnectionMetadata)));
+                    growlNotifier.Publish(new RealtimeNotification("Channel Subscribed", String.Format("{0} - {1}", announcement.Channel, announcement.ConnectionMetadata)));
 
                 });
             });
@@ -120,12 +120,12 @@ namespace VALSALOR.RealtimeNotifications.Test.Console
             CreateFeedsNotifier(delegate(Notification notification)
             {
                 // Only FeedNotification instances carry an Item; any other notification type makes
-                // fnotification null and the next line throws.
-                FeedNotification fnotification = notification as FeedNotification;
+                // feedNotification null and the next line throws.
+                FeedNotification feedNotification = notification as FeedNotification;
 
-                growlNotifier.Publish(new FeedNotification("New Feed", fnotification.Item));
+                growlNotifier.Publish(new FeedNotification("New Feed", feedNotification.Item));
 
-                FeedTriggerMessage message = new FeedTriggerMessage(fnotification.Item.Title, fnotification.Item.Description, fnotification.Item.Link, fnotification.Item.PublishDate);
+                FeedTriggerMessage message = new FeedTriggerMessage(feedNotification.Item.Title, feedNotification.Item.Description, feedNotification.Item.Link, feedNotification.Item.PublishDate);
 
                 realtimeNotifier.Publish(new RealtimeNotification("feeds", message.ToString()));
             });
