@@ -13,8 +13,7 @@ namespace VALSALOR.DesignPatterns
         /// </summary>
         public static K CreateInstance()
         {
-            K t = new T();
-            return t;
+            return new T();
         }
     }
 }

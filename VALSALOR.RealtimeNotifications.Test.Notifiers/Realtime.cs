@@ -22,7 +22,7 @@ namespace VALSALOR.RealtimeNotifications.Test.Notifiers {
             var received = new ManualResetEventSlim();
             // Subscribe before Publish, so the handler is already registered when the message on
             // the same "ConnectTest" channel comes back.
-            notifier.Subscribe((Notification)new RealtimeNotification("ConnectTest", String.Empty),
+            notifier.Subscribe(new RealtimeNotification("ConnectTest", String.Empty),
                                delegate(Notification notification)
                                    {
                                        // The callback may run on another thread, so it only keeps

@@ -121,12 +121,11 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
             {
                 if (!this.client.IsConnected)
                 {
-                    // Empty buffer when connection is stablished
+                    // Empty buffer when connection is established
                     this.subscriptionsBuffer.Add(notification.Title, 
                         (sender, channel, message) =>
                         {
-                            var realtimeNotification = new RealtimeNotification(channel, message);
-                            onNotification(realtimeNotification);
+                            onNotification(new RealtimeNotification(channel, message));
                         });
                 }
                 else
@@ -134,8 +133,7 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
                     this.client.Subscribe(notification.Title, true,
                         (sender, channel, message) =>
                         {
-                            var realtimeNotification = new RealtimeNotification(channel, message);
-                            onNotification(realtimeNotification);
+                            onNotification(new RealtimeNotification(channel, message));
                         });
                 }
             }
@@ -153,7 +151,7 @@ namespace VALSALOR.RealtimeNotifications.Notifiers.Realtime
             {
                 if (!this.client.IsConnected)
                 {
-                    // Empty buffer when connection is stablished
+                    // Empty buffer when connection is established
                     this.notificationBuffer.Add(notification);
                 }
                 else
